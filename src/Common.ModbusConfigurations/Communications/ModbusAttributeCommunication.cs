@@ -14,7 +14,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
     {
         [DataMember] private readonly ushort? _modbusAddress;
         [DataMember] private readonly ushort _dataLength;
-        [DataMember] private readonly IModbusAttributeConverter _converter;
+        [DataMember] private readonly IModbusValueConverter _converter;
         [DataMember] private readonly string _name;
         [DataMember] private readonly bool _isLittleEndian;
         [DataMember] private readonly bool _isLittleEndianWords;
@@ -24,7 +24,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
             get { return _name; }
         }
 
-        public  IModbusAttributeConverter Converter { get { return _converter; } }
+        public  IModbusValueConverter Converter { get { return _converter; } }
 
         public string DataType
         {
@@ -67,7 +67,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
         public object Id { get; private set; }
 
         protected ModbusAttributeCommunication(string name, object id, ushort? modbusAddress,
-                                             uint dataLength, IModbusAttributeConverter converter, bool isLittleEndian = false, bool isLittlEndianWords = true)
+                                             uint dataLength, IModbusValueConverter converter, bool isLittleEndian = false, bool isLittlEndianWords = true)
         {
             _name = name;
             Id = id;

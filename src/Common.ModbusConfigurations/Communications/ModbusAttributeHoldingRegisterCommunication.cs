@@ -14,7 +14,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
         private readonly bool _canWriteMultiple;
         public ModbusAttributeHoldingRegisterCommunication(string name, object id, ushort? modbusAddress,
                                              uint dataLength,
-                                             IModbusAttributeConverter converter, bool canWriteMultiple,
+                                             IModbusValueConverter converter, bool canWriteMultiple,
                                              bool isLittleEndian = false, bool isLittlEndianWords = true)
             : base(name, id, modbusAddress, dataLength, converter, isLittleEndian, isLittlEndianWords)
         {

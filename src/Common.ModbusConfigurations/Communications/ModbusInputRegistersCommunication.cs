@@ -20,7 +20,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
 
         public override string ReadFunctionName
         {
-            get { return Resources.ReadDiscreteInputsFunction; }
+            get { return Resources.ReadInputRegistersFunction; }
         }
 
         public override string WriteFunctionName

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Modbus.Device;
-using Modbus.Utility;
 using Jalmenex.CommonConfiguration.Extensions;
 using Jalmenex.Common.ModbusConfigurations.Converters;
 

@@ -1,0 +1,6 @@
+namespace Configurer.CommonObjects.CommunicationClasses
+{
+    public interface IAttributesCommunication
+    {
+    }
+}
