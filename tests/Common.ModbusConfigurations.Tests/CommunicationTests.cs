@@ -167,8 +167,6 @@ namespace Jalmenex.Common.ModbusConfigurations.Tests
             var attribute = new ModbusAttributeHoldingRegisterCommunication("Label", 5, null, 1, converter, true);
             _master.HoldingRegisters[0] = 3;
             _master.Coils[0] = true;
-            _master.InputRegisters[0] = 3;
-            _master.DiscreteInputs[0] = true;
 
             await holding.WriteData(_master, Slave, 5UL);
             await coils.WriteData(_master, Slave, 0UL);
