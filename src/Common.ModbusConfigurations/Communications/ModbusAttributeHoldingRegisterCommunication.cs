@@ -86,12 +86,12 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
             {
                 return oldValue;
             }
-            var inputRegistersAsync = await master.ReadHoldingRegistersAsync(slaveAddress, ModbusAddress.Value, DataLength);
+            var registers = await master.ReadHoldingRegistersAsync(slaveAddress, ModbusAddress.Value, DataLength);
             if (!IsLittleEndianWords)
             {
-                inputRegistersAsync.WordSwap();
+                registers.WordSwap();
             }
-            var bytes = inputRegistersAsync.FromModbusUshorts();
+            var bytes = registers.FromModbusUshorts();
             if (IsLittleEndian)
             {
                 bytes = bytes.ModbusByteSwapping();

@@ -40,12 +40,12 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
             {
                 return oldValue;
             }
-            var inputsAsync = await master.ReadInputsAsync(slaveAddress, ModbusAddress.Value, DataLength);
+            var inputs = await master.ReadInputsAsync(slaveAddress, ModbusAddress.Value, DataLength);
             if (!IsLittleEndianWords)
             {
-                inputsAsync = inputsAsync.Reverse().ToArray();
+                inputs = inputs.Reverse().ToArray();
             }
-            return Converter.Update(Array.ConvertAll(inputsAsync, b => b ? (byte) 1 : (byte) 0), oldValue);
+            return Converter.Update(Array.ConvertAll(inputs, b => b ? (byte) 1 : (byte) 0), oldValue);
         }
     }
 }

@@ -39,12 +39,12 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
             {
                 return oldValue;
             }
-            var registersAsync = await master.ReadInputRegistersAsync(slaveAddress, ModbusAddress.Value, DataLength);
+            var registers = await master.ReadInputRegistersAsync(slaveAddress, ModbusAddress.Value, DataLength);
             if (!IsLittleEndianWords)
             {
-                registersAsync.WordSwap();
+                registers.WordSwap();
             }
-            var bytes = registersAsync.FromModbusUshorts();
+            var bytes = registers.FromModbusUshorts();
             if (IsLittleEndian)
             {
                 bytes = bytes.ModbusByteSwapping();

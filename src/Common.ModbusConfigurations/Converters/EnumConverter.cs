@@ -50,8 +50,8 @@ namespace Jalmenex.Common.ModbusConfigurations.Converters
             catch (Exception)
             {
                 var unknownEnum = (EnumValue)oldValue;
-                int unknownBitVaalue = System.Convert.ToInt32(new UnsignedModbusConverter(rawValue.Length).Convert(rawValue));
-                var unknownValueEnum = new Enum(unknownBitVaalue.ToString(), unknownBitVaalue);
+                int unknownBitValue = System.Convert.ToInt32(new UnsignedModbusConverter(rawValue.Length).Convert(rawValue));
+                var unknownValueEnum = new Enum(unknownBitValue.ToString(), unknownBitValue);
                 return new EnumValue(unknownEnum.ElementPossibleValues, unknownValueEnum);
             }
         }
