@@ -28,9 +28,9 @@ namespace Jalmenex.Common.ModbusConfigurations.Converters
             switch (_dataLength)
             {
                 case 2:
-                    return BitConverter.GetBytes((ushort)val.SelectedValue.Value).ToArray();
+                    return BitConverter.GetBytes((ushort)val.SelectedValue.Value);
                 case 4:
-                    return BitConverter.GetBytes((uint)val.SelectedValue.Value).ToArray();
+                    return BitConverter.GetBytes((uint)val.SelectedValue.Value);
                 default:
                     throw new ArgumentOutOfRangeException("_dataLength");
             }

@@ -37,7 +37,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Converters
             {
                 return BitConverter.GetBytes((float) value).Skip(4-_dataLength).ToArray();
             }
-            return BitConverter.GetBytes((double)value).ToArray();
+            return BitConverter.GetBytes((double)value);
         }
 
 

@@ -21,7 +21,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Converters
 
         public override object Convert(byte[] rawValue)
         {
-            return Encoding.GetEncoding(_table).GetString(rawValue.ToArray()).ReplaceAll(Config.InvalidCharachters, string.Empty);
+            return Encoding.GetEncoding(_table).GetString(rawValue).ReplaceAll(Config.InvalidCharachters, string.Empty);
         }
 
         public override byte[] ConvertBack(object value)
